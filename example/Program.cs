@@ -38,5 +38,44 @@ static class Program
             player.transform.position = player.transform.position + new Vector3(1, 0, 0.5f);
         }
         Console.WriteLine("Music bar scale {0}, sfx bar scale {1}", musicBar.transform.localScale, sfxBar.transform.localScale);
+        ShowShape();
+    }
+
+    static void ShowShape()
+    {
+        var shapeObject = new GameObject();
+        shapeObject.AddComponent<MeshFilter>();
+        var shape = shapeObject.AddComponent<PolygonShape>();
+        shape.transform.position = new Vector3(10, 0, 0);
+        shape.corners.AddRange(new[] { new Vector3(0, 0, 0), new Vector3(4, 0, 0), new Vector3(4, 3, 0), new Vector3(2, 1, 0), new Vector3(0, 3, 0) });
+        shape.GenerateMesh();
+        PrintShape("Shape made", shape);
+
+        // As an editor handle would: drag corner 1 right, add a corner after corner 2, delete corner 4.
+        SetControlPoint apply = shape.SetControlPoint;
+        var point = shape.GetControlPoints()[1];
+        point.ChangedWorldPosition = point.WorldPosition + new Vector3(1, 0, 0);
+        point.Trigger();
+        apply(point);
+        point = shape.GetControlPoints()[2];
+        point.type = ControlPointType.add;
+        point.MoveTo(new Vector3(3, 3, 0));
+        point.Trigger();
+        apply(point);
+        point = shape.GetControlPoints()[4];
+        point.type = ControlPointType.delete;
+        point.Trigger();
+        apply(point);
+        PrintShape("Shape edited", shape);
+
+        shape.Extrude();
+        PrintShape("Shape extruded", shape);
+    }
+
+    static void PrintShape(string what, PolygonShape shape)
+    {
+        var mesh = shape.GetComponent<MeshFilter>().sharedMesh;
+        Console.WriteLine("{0}: {1} corners ({2}), {3} vertices, {4} triangles", what, shape.corners.Count,
+            string.Join(" ", shape.corners), mesh.vertices.Length, mesh.triangles.Length / 3);
     }
 }
