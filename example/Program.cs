@@ -1,6 +1,7 @@
 // The start: does the engine's part as a scene would (creates the objects, sets their inspector values,
 // runs frames) and prints what each object's transform did.
 using System;
+using System.Linq;
 using UnityEngine;
 
 static class Program
@@ -17,7 +18,13 @@ static class Program
         settings.versionNumber = 1;
         settings.volumeMusic = 0.8f;
         settings.volumeSfx = 0.4f;
-        Create<ScoreClientCommunication>();
+        // The score server stand-in's address (see the README): by default, the port that the README starts it on.
+        string server = args.Length > 0 ? args[0] : "http://127.0.0.1:5080";
+        settings.scoreServerURL = server;
+        settings.updateCheckURL = server + "/version";
+        settings.updateDownloadURL = server + "/download";
+        settings.ghostRunUrlUrl = server + "/runs";
+        var scoring = Create<ScoreClientCommunication>();
 
         var player = new GameObject();
         Blackboard.playerCharacter = player;
@@ -38,7 +45,23 @@ static class Program
             player.transform.position = player.transform.position + new Vector3(1, 0, 0.5f);
         }
         Console.WriteLine("Music bar scale {0}, sfx bar scale {1}", musicBar.transform.localScale, sfxBar.transform.localScale);
+        ShowScores(scoring);
         ShowShape();
+    }
+
+    static void ShowScores(ScoreClientCommunication scoring)
+    {
+        for (int frame = 0; frame < 300 && !(scoring.doneReceivingLocalScores && scoring.WwwGhostRunUrl == null); frame++)
+        {
+            Engine.RunFrame();
+        }
+        Console.WriteLine("Version on server {0}, update available {1}, download at '{2}', ghost runs at '{3}'{4}", scoring.versionOnServer,
+            scoring.updateAvailble, scoring.downloadServerUrl, Blackboard.settings.ghostRunUrl, scoring.thereWasCommunicationError ? "; there was a communication error" : "");
+        for (int level = 1; level <= Blackboard.settings.levelCount; level++)
+        {
+            Console.WriteLine("Level {0}: {1}", level, string.Join(", ",
+                ScoreClientCommunication.GetTenBestGlobalScores(level).Select(s => s.name + " " + s.time + " (" + s.ghostFilename + ")")));
+        }
     }
 
     static void ShowShape()

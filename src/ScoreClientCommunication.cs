@@ -141,7 +141,7 @@ public class ScoreClientCommunication : MonoBehaviour {
         f.AddField("score", score.time.ToString());
         f.AddField("level", score.level);
         f.AddField("hash", CalculateHash(score.name, score.time.ToString(), score.level));
-        scoreSent = new WWW("http://highscores.example/functions/frack_grenade_-_sql-connection.php", f);
+        scoreSent = new WWW(Blackboard.settings.scoreServerURL + "/functions/frack_grenade_-_sql-connection.php", f);
     }
 
     private void StartFetchingHighScores(int level)
@@ -153,7 +153,7 @@ public class ScoreClientCommunication : MonoBehaviour {
         f.AddField("score", sc);
         f.AddField("level", level);
         f.AddField("hash", CalculateHash(name, sc, level));
-        scoresGet = new WWW("http://highscores.example/functions/frack_grenade_-_sql-get-scores.php", f);
+        scoresGet = new WWW(Blackboard.settings.scoreServerURL + "/functions/frack_grenade_-_sql-get-scores.php", f);
     }
 
     public static WWW FetchGhostRun(string filename)
@@ -180,7 +180,7 @@ public class ScoreClientCommunication : MonoBehaviour {
         f.AddField("level", level);
         f.AddField("run", run);
         f.AddField("hash", CalculateHash(playerName, time.ToString(), level));
-        return new WWW("http://highscores.example/functions/frack_grenade_-_sql-connection.php", f);
+        return new WWW(Blackboard.settings.scoreServerURL + "/functions/frack_grenade_-_sql-connection.php", f);
     }
 
     private void StartSendingRun(string name, float time, int level, string run)

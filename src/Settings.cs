@@ -9,6 +9,7 @@ public class Settings : MonoBehaviour
     public string updateCheckURL;
     public string updateDownloadURL;
     public string ghostRunUrlUrl;
+    public string scoreServerURL = "http://highscores.example";
     public string ghostRunUrl;
     public string ghostReplayXml;
 
