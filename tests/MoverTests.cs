@@ -25,7 +25,7 @@ public class MoverTests
             var before = spinner.transform.rotation;
             float t = Time.time;
             Engine.RunFrame();
-            var turn = new Quaternion(-before.x, -before.y, -before.z, before.w) * spinner.transform.rotation;
+            var turn = Quaternion.Inverse(before) * spinner.transform.rotation;
             Assert.Equal(Math.Cos(Math.PI / 180), turn.w, 4);
             Assert.Equal(t / (t * 2 + 120), turn.x / turn.y, 4);
             Assert.Equal((t * 3 + 240) / (t * 2 + 120), turn.z / turn.y, 4);

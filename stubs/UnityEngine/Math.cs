@@ -29,6 +29,8 @@ namespace UnityEngine
         public float x, y, z, w;
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
         public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
+        /// <summary>The opposite turn of a unit quaternion.</summary>
+        public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
         /// <summary>A turn of angle degrees about axis, which is normalized first.</summary>
         public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -52,7 +54,7 @@ namespace UnityEngine
         /// <summary>Rotates v.</summary>
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {
-            var r = q * new Quaternion(v.x, v.y, v.z, 0) * new Quaternion(-q.x, -q.y, -q.z, q.w);
+            var r = q * new Quaternion(v.x, v.y, v.z, 0) * Inverse(q);
             return new Vector3(r.x, r.y, r.z);
         }
 

@@ -66,10 +66,9 @@ namespace UnityEngine
         {
             get
             {
-                var inverse = new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w);
                 return Matrix4x4.Of(v =>
                 {
-                    var r = inverse * v;
+                    var r = Quaternion.Inverse(rotation) * v;
                     return new Vector3(r.x / localScale.x, r.y / localScale.y, r.z / localScale.z);
                 });
             }
