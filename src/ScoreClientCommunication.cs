@@ -3,6 +3,7 @@ using System.Text;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Security.Cryptography;
+using System.Globalization;
 
 
 public class ScoreClientCommunication : MonoBehaviour {
@@ -138,9 +139,9 @@ public class ScoreClientCommunication : MonoBehaviour {
 
         WWWForm f = new WWWForm();
         f.AddField("name", score.name);
-        f.AddField("score", score.time.ToString());
+        f.AddField("score", score.time.ToString(CultureInfo.InvariantCulture));
         f.AddField("level", score.level);
-        f.AddField("hash", CalculateHash(score.name, score.time.ToString(), score.level));
+        f.AddField("hash", CalculateHash(score.name, score.time.ToString(CultureInfo.InvariantCulture), score.level));
         scoreSent = new WWW(Blackboard.settings.scoreServerURL + "/functions/frack_grenade_-_sql-connection.php", f);
     }
 
@@ -176,10 +177,10 @@ public class ScoreClientCommunication : MonoBehaviour {
         }
         WWWForm f = new WWWForm();
         f.AddField("name", playerName);
-        f.AddField("score", time.ToString());
+        f.AddField("score", time.ToString(CultureInfo.InvariantCulture));
         f.AddField("level", level);
         f.AddField("run", run);
-        f.AddField("hash", CalculateHash(playerName, time.ToString(), level));
+        f.AddField("hash", CalculateHash(playerName, time.ToString(CultureInfo.InvariantCulture), level));
         return new WWW(Blackboard.settings.scoreServerURL + "/functions/frack_grenade_-_sql-connection.php", f);
     }
 
@@ -234,6 +235,7 @@ public class ScoreClientCommunication : MonoBehaviour {
         if (runGet != null && runGet.isDone)
         {
             Blackboard.settings.ghostReplayXml = runGet.text;
+            runGet = null;
         }
     }
 
@@ -264,7 +266,7 @@ public class ScoreClientCommunication : MonoBehaviour {
             {
                 var name = matches[0].Groups[1].Value;
                 float time = 0f;
-                float.TryParse(matches[0].Groups[2].Value, out time);
+                float.TryParse(matches[0].Groups[2].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out time);
                 int level = 0;
                 int.TryParse(matches[0].Groups[3].Value, out level);
                 SetGlobalScore(i, new ScoreEntry( name, time, level, matches[0].Groups[4].Value, null));
@@ -301,6 +303,10 @@ public class ScoreClientCommunication : MonoBehaviour {
         if (se.ghostXml != null)
         {
             PlayerPrefs.SetString("Local_Level" + se.level + "_Place" + place + "_Run", se.ghostXml);
+        }
+        else
+        {
+            PlayerPrefs.SetString("Local_Level" + se.level + "_Place" + place + "_Run", null);
         }
     }
     static void SetLocalScoreEmpty(int place, int level)

@@ -6,7 +6,7 @@ public class SpinALittle : MonoBehaviour {
     float offset = 100f;
 	// Use this for initialization
 	void Awake () {
-        initRot = transform.rotation;
+        initRot = transform.localRotation;
         t = transform;
         offset *= Random.value;
 	}
@@ -14,7 +14,7 @@ public class SpinALittle : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         var t_ = Time.time + offset;
-        t.localRotation = Quaternion.AngleAxis(Mathf.Sin(t_ * 0.9f) * Mathf.Cos(t_ * 1.4f) * 50, t.up) * Quaternion.AngleAxis(Mathf.Sin(t_ * 0.8f) * Mathf.Cos(t_ * 2.0f) * 20, t.forward) * Quaternion.AngleAxis(Mathf.Sin(t_ * 0.7f) * Mathf.Cos(t_ * 1.3f) * 10 + 20, t.right);
+        t.localRotation = initRot * Quaternion.AngleAxis(Mathf.Sin(t_ * 0.9f) * Mathf.Cos(t_ * 1.4f) * 50, Vector3.up) * Quaternion.AngleAxis(Mathf.Sin(t_ * 0.8f) * Mathf.Cos(t_ * 2.0f) * 20, Vector3.forward) * Quaternion.AngleAxis(Mathf.Sin(t_ * 0.7f) * Mathf.Cos(t_ * 1.3f) * 10 + 20, Vector3.right);
         
    	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -73,6 +74,23 @@ public class ScoreTests
         Assert.Equal(new[] { "Mysterio", "Ann" }, best.Select(s => s.name));
         Assert.Equal(new[] { 9.25f, 12.5f }, best.Select(s => s.time));
         Assert.Equal("<run>nameless</run>", Answer(ScoreClientCommunication.FetchGhostRun(best[0].ghostFilename)));
+    }
+
+    [Fact]
+    public void TimesTravelWithADotOnACommaDecimalLocale()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Answer(ScoreClientCommunication.SendRun("Ann", 12.5f, 1, "<run/>"));
+            StartScoring();
+            Assert.Equal(12.5f, ScoreClientCommunication.GetGlobalScore(1, 1).time);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
