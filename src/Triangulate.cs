@@ -100,7 +100,6 @@ public class Triangulate {
 
         /*  remove nv-2 Vertices, creating 1 triangle every time */
         int count = 2 * nv;
-        int openingCounter = 0;
 
         for (int v = nv - 1; nv > 2; )
         {
@@ -126,9 +125,9 @@ public class Triangulate {
                 /* output Triangle */
                 if(result != null)
                 {
-                    result.Add(contour[(int)a]);
-                    result.Add(contour[(int)b]);
-                    result.Add(contour[(int)c]);
+                    result.Add(contour[a]);
+                    result.Add(contour[b]);
+                    result.Add(contour[c]);
                 }
                 if(resultTris != null)
                 {
@@ -136,7 +135,6 @@ public class Triangulate {
                     resultTris.Add(b);
                     resultTris.Add(a);
                 }
-                openingCounter++;
 
                 /* remove v from remaining polygon */
                 int s, t;
