@@ -13,8 +13,8 @@ public class SpinALittle : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        var t_ = Time.time + offset;
-        t.localRotation = initRot * Quaternion.AngleAxis(Mathf.Sin(t_ * 0.9f) * Mathf.Cos(t_ * 1.4f) * 50, Vector3.up) * Quaternion.AngleAxis(Mathf.Sin(t_ * 0.8f) * Mathf.Cos(t_ * 2.0f) * 20, Vector3.forward) * Quaternion.AngleAxis(Mathf.Sin(t_ * 0.7f) * Mathf.Cos(t_ * 1.3f) * 10 + 20, Vector3.right);
+        var time = Time.time + offset;
+        t.localRotation = initRot * Quaternion.AngleAxis(Mathf.Sin(time * 0.9f) * Mathf.Cos(time * 1.4f) * 50, Vector3.up) * Quaternion.AngleAxis(Mathf.Sin(time * 0.8f) * Mathf.Cos(time * 2.0f) * 20, Vector3.forward) * Quaternion.AngleAxis(Mathf.Sin(time * 0.7f) * Mathf.Cos(time * 1.3f) * 10 + 20, Vector3.right);
         
    	}
 }
