@@ -300,14 +300,7 @@ public class ScoreClientCommunication : MonoBehaviour {
     {
         PlayerPrefs.SetString("Local_Level" + se.level + "_Place" + place + "_Name", se.name);
         PlayerPrefs.SetFloat ("Local_Level" + se.level + "_Place" + place + "_Time", se.time);
-        if (se.ghostXml != null)
-        {
-            PlayerPrefs.SetString("Local_Level" + se.level + "_Place" + place + "_Run", se.ghostXml);
-        }
-        else
-        {
-            PlayerPrefs.SetString("Local_Level" + se.level + "_Place" + place + "_Run", null);
-        }
+        PlayerPrefs.SetString("Local_Level" + se.level + "_Place" + place + "_Run", se.ghostXml);
     }
     static void SetLocalScoreEmpty(int place, int level)
     {
